@@ -13,7 +13,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 using CPU_Benchmark.Models;
-using CPU_Benchmark.Services;
 using CPU_Benchmark.Internal;
 using CPU_Benchmark.Views;
 

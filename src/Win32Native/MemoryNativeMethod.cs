@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace CPU_Benchmark.Win32Native
 {
-    class memoryinfo
+    class MemoryNativeMethod
     {
         [DllImport("kernel32.dll", SetLastError = true)]
 
@@ -25,7 +25,7 @@ namespace CPU_Benchmark.Win32Native
             public UInt64 ullAvailExtendedVirtual;
         }
 
-        public ulong GetTotalMemory()
+        public static ulong GetTotalMemory()
         {
             MEMORYSTATUSEX memStatus = new MEMORYSTATUSEX();
             // The API requires the struct size here: two 4-byte ints plus seven 8-byte fields make

@@ -7,10 +7,10 @@ using System.Windows;
 
 namespace CPU_Benchmark
 {
-    public partial class update : Window
+    public partial class UpdateWindowView : Window
     {
 
-        public update()
+        public UpdateWindowView()
         {
             InitializeComponent();
             updateForm.WindowStartupLocation = WindowStartupLocation.CenterScreen;
@@ -18,9 +18,8 @@ namespace CPU_Benchmark
 
         private void exit_Click(object sender, RoutedEventArgs e)
         {
-            // Sets the shared quit flag before closing, unlike No, which only closes.
-            App.appstats.quit = true;
-            updateForm.Close();
+            // Quits the program, unlike No, which only closes the prompt.
+            Application.Current.Shutdown();
         }
 
         private void ok_Click(object sender, RoutedEventArgs e)
