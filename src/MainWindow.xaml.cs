@@ -467,28 +467,6 @@ namespace CPU_Benchmark
             App.appstats.timeColor = Brushes.Black;
         }
         /// <summary>
-        /// Blocks paste so every change to the box goes through PreviewTextInput validation.
-        /// </summary>
-        private void textBox_PreviewExecuted(object sender, ExecutedRoutedEventArgs e)
-        {
-            if (e.Command == ApplicationCommands.Paste) e.Handled = true;
-        }
-        private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
-        {
-            // Validates the current text with the typed text appended; handling the event rejects
-            // the keystroke.
-            e.Handled = !IsValid(((TextBox)sender).Text + e.Text);
-        }
-        /// <summary>
-        /// Accepts whole numbers from 1 to 99999; "9999" plus "9" passes, a sixth digit or a lone
-        /// "0" fails, and so does any non-digit.
-        /// </summary>
-        public static bool IsValid(string str)
-        {
-            int i;
-            return Int32.TryParse(str, out i) && i > 0 && i <= 99999;
-        }
-        /// <summary>
         /// Fixed widths used while the list is empty, the same values the XAML declares.
         /// </summary>
         private void setStatic()

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using System.Net.Http;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,6 +13,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
+using CPU_Benchmark.Commands;
 using CPU_Benchmark.Models;
 using CPU_Benchmark.Internal;
 using CPU_Benchmark.Views;
@@ -179,6 +181,65 @@ namespace CPU_Benchmark.ViewModels
         private Settings _settings;
         private Score _currentScoreUpload;
         private bool _manualRam;
+
+        public MainWindowViewModel()
+        {
+            HttpClient = new HttpClient();
+            Version = "v" + Assembly.GetExecutingAssembly().GetName().Version!.ToString(3);
+            Settings = CollectionManagement.LoadSettings();
+            Scores = CollectionManagement.LoadScores();
+            ScoresView = new ListCollectionView(Scores);
+            ScoresSelected = new List<Score>();
+            OnlineScores = new ObservableCollection<Score>();
+            UserIds = new SystemIds();
+            new SystemInfo(this).GetAllInfo();
+            SystemId = UserIds.GetCombinedSystemId();
+            StressTestChoice = new ObservableCollection<string> { "L1 cache mix", "L2/L3 cache mix", "AVX2", "RAM bandwidth" };
+            RamTestChoice = new ObservableCollection<string> { "25 % of free memory", "50 % of free memory", "75 % of free memory", "90 % of free memory" };
+            // The sort handlers apply the first item when the list is sorted Descending and the
+            // second otherwise, also on the first click; so each pair is (Ascending, Descending):
+            // the first click shows the highest first, and every click reverses.
+            SortMap = new Dictionary<string, (SortDescription desc, SortDescription asc)>
+            {
+                ["Date"] = (new SortDescription("Date", ListSortDirection.Ascending), new SortDescription("Date", ListSortDirection.Descending)),
+                ["SingleScore"] = (new SortDescription("SingleScore", ListSortDirection.Ascending), new SortDescription("SingleScore", ListSortDirection.Descending)),
+                ["MultiScore"] = (new SortDescription("MultiScore", ListSortDirection.Ascending), new SortDescription("MultiScore", ListSortDirection.Descending)),
+                ["CpuModel"] = (new SortDescription("UserInfo.CpuModel", ListSortDirection.Ascending), new SortDescription("UserInfo.CpuModel", ListSortDirection.Descending)),
+                ["Username"] = (new SortDescription("UserInfo.Username", ListSortDirection.Ascending), new SortDescription("UserInfo.Username", ListSortDirection.Descending)),
+            };
+            _cts = new CancellationTokenSource();
+            MultiTasks = Array.Empty<Task>();
+            BtnSingleContent = "Run Single Core Test";
+            BtnMultiContent = "Run Multi Core Test";
+            BtnRunAllContent = "Run all Tests";
+            SingleResult = "Ready";
+            MultiResult = "Ready";
+            StressMultiResult = "Ready";
+            SingleBarColor = DefaultBarColor;
+            MultiBarColor = DefaultBarColor;
+            StressMultiBarColor = DefaultBarColor;
+            SelectedTabIndex = 0;
+            UserAccount = "Account";
+            AccountAction = "Log In / Register ...";
+            ImageVisibility = Visibility.Collapsed;
+            EnableUi();
+
+            SingleClickCommand = new RelayCommandAsync(OnSingleClickCommandAsync, CanExecuteSingle);
+            MultiClickCommand = new RelayCommandAsync(OnMultiClickCommandAsync, CanExecuteMulti);
+            MultiStressClickCommand = new RelayCommandAsync(OnMultiClickCommandAsync, CanExecuteMultiStress);
+            RunAllClickCommand = new RelayCommandAsync(OnRunAllClickCommandAsync, CanExecuteRunAll);
+            AboutClickCommand = new RelayCommand(OnAboutClickCommand);
+            DelAllClickCommand = new RelayCommand(OnDelAllClickCommand, CanExecuteDeleteAll);
+            DelClickCommand = new RelayCommand(OnDelClickCommand, CanExecuteDelete);
+            DonateClickCommand = new RelayCommand(OnDonateClickCommand);
+            DiscordClickCommand = new RelayCommand(OnDiscordClickCommand);
+            LogClickCommand = new RelayCommand(OnLogClickCommand, CanExecuteLog);
+            OnlineScoreClickCommand = new RelayCommandAsync(OnOnlineScoreClickCommandAsync, CanExecuteOpenOnlineScore);
+            AccountClickCommand = new RelayCommand(OnAccountClickCommand);
+            SortScoreHeaderClickCommand = new RelayCommand(OnSortScoreHeaderClickCommand);
+            ScoreUploadContextClickCommand = new RelayCommandAsync(OnScoreUploadContextClickCommandAsync);
+            ScoreUploadBtnClickCommand = new RelayCommandAsync(OnScoreUploadBtnClickCommandAsync, CanExecuteScoreUploadBtn);
+        }
 
         public async Task InitializeAsync()
         {
