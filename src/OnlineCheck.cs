@@ -23,11 +23,15 @@ namespace CPU_Benchmark
 {
     public static class OnlineCheck
     {
-        private static readonly string UpdateCheckUrl = "https://www.benchmark-scores.example/WCB/download/currentversion.txt";
-        private static readonly string UploadUrl = "https://www.benchmark-scores.example/api/wcb/submit";
-        private static readonly string RegisterUrl = "https://www.benchmark-scores.example/api/users/register";
-        private static readonly string LoginUrl = "https://www.benchmark-scores.example/api/users/login";
-        private static readonly string OnlineScoreUrl = "https://www.benchmark-scores.example/api/wcb/scores.json";
+        /// <summary>
+        /// The leaderboard server, from the setting CPU_BENCHMARK_SERVER when it is set.
+        /// </summary>
+        private static readonly string Server = (Environment.GetEnvironmentVariable("CPU_BENCHMARK_SERVER") ?? "https://www.benchmark-scores.example").TrimEnd('/');
+        private static readonly string UpdateCheckUrl = Server + "/WCB/download/currentversion.txt";
+        private static readonly string UploadUrl = Server + "/api/wcb/submit";
+        private static readonly string RegisterUrl = Server + "/api/users/register";
+        private static readonly string LoginUrl = Server + "/api/users/login";
+        private static readonly string OnlineScoreUrl = Server + "/api/wcb/scores.json";
 
         /// <summary>
         /// Compares release numbers as digit strings with the dots removed, e.g. local "v1.2.3"
