@@ -111,7 +111,7 @@ namespace CPU_Benchmark
                 viewModel.WinVersion = tempi;
             }
             bool arch = Environment.Is64BitOperatingSystem;
-            if (viewModel.WinVersion == "")
+            if (string.IsNullOrEmpty(viewModel.WinVersion))
             {
                 viewModel.WinVersion = "N/A (Windows 10 Only)";
             }

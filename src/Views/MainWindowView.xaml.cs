@@ -45,7 +45,9 @@ namespace CPU_Benchmark.Views
             }
             _closing = _viewModel.OnClosingAsync();
             await _closing;
-            Close();
+            // Posted, since a window can't be closed from its own Closing handler, where this
+            // runs when nothing was left to wait for.
+            Dispatcher.InvokeAsync(Close);
         }
         private void btnExit_Click(object sender, RoutedEventArgs e)
         {
