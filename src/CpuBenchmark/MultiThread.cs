@@ -125,6 +125,8 @@ namespace CPU_Benchmark.CpuBenchmark
                 }
             }
             await Task.WhenAll(_viewModel.MultiTasks);
+            // Disposed once every task has left the barrier, never under a thread still in it.
+            _barrier.Dispose();
             // Unsubscribing stops frame updates so they cannot overwrite the final values written
             // below.
             StopUiTimer();
@@ -187,10 +189,6 @@ namespace CPU_Benchmark.CpuBenchmark
             {
                 return;
             }
-            finally
-            {
-                _barrier.Dispose();
-            }
             if (!token.IsCancellationRequested && threadID == 0)
             {
                 // Only thread 0 starts the UI timer. It is posted to the dispatcher so the
@@ -218,25 +216,27 @@ namespace CPU_Benchmark.CpuBenchmark
             IntPtr memoryPointer = IntPtr.Zero;
             long SizeToAllocate = 0;
             long allocatedBytes = 0;
-            if (memPerCoreRamTest != 0)
-            {
-                (memoryPointer, SizeToAllocate) = SetUnmanagedBuffer(memPerCoreRamTest);
-                // Rounds the swept length down to a multiple of 64 bytes, so 1000 becomes 960. The
-                // full requested size is still allocated, so the sweep stays inside the buffer.
-                SizeToAllocate = SizeToAllocate / 64 * 64;
-                allocatedBytes = SizeToAllocate;
-            }
-
-            // There is no barrier in stress mode. Each task starts its own clock, and thread 0
-            // starts the UI timer without waiting for the others.
-            if (!token.IsCancellationRequested && threadID == 0)
-            {
-                Application.Current.Dispatcher.BeginInvoke(StartUiTimer);
-            }
-
             long start = Stopwatch.GetTimestamp();
+            // A failed allocation is caught below like a failing kernel, so the task still ends.
             try
             {
+                if (memPerCoreRamTest != 0)
+                {
+                    (memoryPointer, SizeToAllocate) = SetUnmanagedBuffer(memPerCoreRamTest);
+                    // Rounds the swept length down to a multiple of 64 bytes, so 1000 becomes 960.
+                    // The full requested size is still allocated, so the sweep stays inside the
+                    // buffer.
+                    SizeToAllocate = SizeToAllocate / 64 * 64;
+                    allocatedBytes = SizeToAllocate;
+                }
+
+                // There is no barrier in stress mode. Each task starts its own clock, and thread 0
+                // starts the UI timer without waiting for the others.
+                if (!token.IsCancellationRequested && threadID == 0)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(StartUiTimer);
+                }
+
                 while (!token.IsCancellationRequested && Stopwatch.GetElapsedTime(start).TotalMilliseconds < _stressMulti)
                 {
                     switch (index)
