@@ -64,7 +64,7 @@ namespace CPU_Benchmark
             foreach (ManagementObject obj in searcher.Get())
             {
                 viewModel.CPUname = ((string)obj["Name"]).Trim();
-                viewModel.UserIds.CpuId = ((string)obj["ProcessorId"]).Trim();
+                viewModel.UserIds.CpuId = ((string)obj["ProcessorId"])?.Trim();
                 // WMI reports these counts as uint32, so the boxed value is unboxed as uint before
                 // the int conversion; two sockets of 8 cores and 16 threads give "16 Cores, 32
                 // Threads".
