@@ -147,12 +147,14 @@ namespace CPU_Benchmark
                 App.appstats.btnAllEnable = true;
                 App.appstats.btnMultiEnable = true;
                 radioBench.IsEnabled = true;
+                radioStress.IsEnabled = true;
 
                 Log.AddSingleLogs();
                 SavesScore();
                 listResult.IsEnabled = true;
                 About.IsEnabled = true;
                 btnLogs.IsEnabled = true;
+                boutonDisable();
             }
         }
         /// <summary>
@@ -607,11 +609,10 @@ namespace CPU_Benchmark
                 btnDelete.IsEnabled = false;
             else
                 btnDelete.IsEnabled = true;
-            // Scans the view for the primary SelectedItem; only that item is compared with
-            // Default, not every selected row.
-            foreach (Score item in listResult.Items)
+            // Every selected row is compared with Default, not only the primary SelectedItem.
+            foreach (Score item in listResult.SelectedItems)
             {
-                if (item == (Score)listResult.SelectedItem && item.Default == true)
+                if (item.Default == true)
                 {
                     listResult.UnselectAll();
                     break;
@@ -820,7 +821,7 @@ namespace CPU_Benchmark
                 if (stressTime.Text == "")
                     time = TimeSpan.FromMilliseconds(0);
                 else
-                    time = TimeSpan.FromMilliseconds(int.Parse(stressTime.Text) * 60000);
+                    time = TimeSpan.FromMinutes(int.Parse(stressTime.Text));
                 App.appstats.time = string.Format("{0:D2}d:{1:D2}h:{2:D2}m:{3:D2}s",
                                                           time.Days,
                                                           time.Hours,
