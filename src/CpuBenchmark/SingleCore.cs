@@ -10,6 +10,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
+using System.Windows.Threading;
 using Cursors = System.Windows.Input.Cursors;
 using Application = System.Windows.Application;
 
@@ -57,8 +58,9 @@ namespace CPU_Benchmark.CpuBenchmark
                 _singleTestScore++;
             }
             // Invoke blocks until the handler is removed, so no later frame can overwrite the
-            // final score written next. On cancel, the last projected value stays on screen.
-            Application.Current.Dispatcher.Invoke(StopUiTimer);
+            // final score written next. At the Normal priority of the BeginInvoke above it runs
+            // after a start still queued. On cancel, the last projected value stays on screen.
+            Application.Current.Dispatcher.Invoke(StopUiTimer, DispatcherPriority.Normal);
             if (!token.IsCancellationRequested)
             {
                 _viewModel.BarSingleValue = _testTime;
