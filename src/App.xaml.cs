@@ -14,6 +14,7 @@ namespace CPU_Benchmark;
 public partial class App : Application
 {
     private static Mutex _mutex;
+    private static bool _timerPeriodSet;
 
 #pragma warning disable CA1823, CS0169, CS0649
     /// <summary>
@@ -52,12 +53,17 @@ public partial class App : Application
         if (1u >= tc.wPeriodMin && 1u <= tc.wPeriodMax)
         {
             TimerNativeMethods.timeBeginPeriod(1u);
+            _timerPeriodSet = true;
         }
     }
 
     protected override void OnExit(ExitEventArgs e)
     {
-        TimerNativeMethods.timeEndPeriod(1u);
+        // Ends only a request that OnStartup made.
+        if (_timerPeriodSet)
+        {
+            TimerNativeMethods.timeEndPeriod(1u);
+        }
         _mutex?.Dispose();
         base.OnExit(e);
     }
