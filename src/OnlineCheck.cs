@@ -34,9 +34,9 @@ namespace CPU_Benchmark
         private static readonly string OnlineScoreUrl = Server + "/api/wcb/scores.json";
 
         /// <summary>
-        /// Compares release numbers as digit strings with the dots removed, e.g. local "v1.2.3"
-        /// becomes 123 and a remote "1.2.4" becomes 124, so 123 &lt; 124 opens the update dialog;
-        /// any network failure or timeout returns without showing anything.
+        /// Compares release numbers part by part, e.g. local "v1.2.10" is older than a remote
+        /// "1.3.0", so the update dialog opens; any network failure or timeout returns without
+        /// showing anything.
         /// </summary>
         public static async Task VersionUpdateAsync(HttpClient httpClient, string version)
         {
@@ -55,13 +55,12 @@ namespace CPU_Benchmark
                 return;
             }
 
-            latestVersion = latestVersion.Replace(".", "");
-            // int.TryParse accepts surrounding whitespace such as a trailing newline in the text
-            // file, and a non-numeric reply quietly skips the check.
-            if (!int.TryParse(latestVersion, out var versionInt)) return;
-            // The pattern is a character class, so it strips every 'v', '|' and '.' from the local
+            // Version.TryParse accepts surrounding whitespace such as a trailing newline in the
+            // text file, and a reply that is no version quietly skips the check.
+            if (!Version.TryParse(latestVersion, out var versionRemote)) return;
+            // The pattern is a character class, so it strips every 'v' and '|' from the local
             // version string.
-            if (int.Parse(Regex.Replace(version, @"[v|.]", "")) < versionInt)
+            if (Version.Parse(Regex.Replace(version, @"[v|]", "")) < versionRemote)
             {
                 new UpdateWindowView()
                 {
