@@ -72,7 +72,7 @@ namespace CPU_Benchmark.ViewModels
                 }
                 else
                 {
-                    _time = TimeSpan.FromMilliseconds(int.Parse(value) * 60000);
+                    _time = TimeSpan.FromMinutes(int.Parse(value));
                 }
                 TimeDisplay = string.Format(_formatString, _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
                 if (TimeColor != Brushes.LightGray)
@@ -638,7 +638,7 @@ namespace CPU_Benchmark.ViewModels
         }
         private bool CanUseRamAmount()
         {
-            if (SelectedTabIndex == 1 && SelectedTestIndex == 3)
+            if (SelectedTabIndex == 1 && SelectedTestIndex == 3 && ManualRam)
             {
                 ulong freeRam = SystemInfo.GetFreePhysicalMemoryInBytes();
                 if (freeRam <= RamAmount)
