@@ -75,10 +75,9 @@ namespace CPU_Benchmark
         }
         private void GetRamInfo()
         {
-            Win32Native.MemoryNativeMethod memoryInfo = new Win32Native.MemoryNativeMethod();
             // The total is divided by 1024 three times and rounded to the nearest integer, e.g.
             // 17,079,869,440 gives 15.9, shown as 16.
-            int rssRam = (int)Math.Round(Win32Native.MemoryNativeMethod.GetTotalMemory() / 1024.0 / 1024 / 1024);
+            int totalRam = (int)Math.Round(Win32Native.MemoryNativeMethod.GetTotalMemory() / 1024.0 / 1024 / 1024);
             using var searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Speed FROM Win32_PhysicalMemory");
             foreach (ManagementObject obj in searcher.Get())
             {
@@ -89,7 +88,7 @@ namespace CPU_Benchmark
                     viewModel.RamSpeed = obj["Speed"].ToString() + " MHz";
                 }
             }
-            viewModel.Ram = rssRam.ToString() + " GB, " + viewModel.RamSpeed;
+            viewModel.Ram = totalRam.ToString() + " GB, " + viewModel.RamSpeed;
         }
         private void GetOsInfo()
         {
@@ -98,17 +97,17 @@ namespace CPU_Benchmark
             {
                 viewModel.WinName = (string)obj["Caption"];
             }
-            string temp = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "DisplayVersion", "").ToString();
-            string tempi = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ReleaseId", "").ToString();
+            string displayVersion = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "DisplayVersion", "").ToString();
+            string releaseId = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion", "ReleaseId", "").ToString();
             // DisplayVersion is preferred and ReleaseId is the fallback; when both are empty
             // WinVersion stays unchanged and the "N/A" text below applies if it is empty.
-            if (temp != "")
+            if (displayVersion != "")
             {
-                viewModel.WinVersion = temp;
+                viewModel.WinVersion = displayVersion;
             }
-            else if (tempi != "")
+            else if (releaseId != "")
             {
-                viewModel.WinVersion = tempi;
+                viewModel.WinVersion = releaseId;
             }
             bool arch = Environment.Is64BitOperatingSystem;
             if (string.IsNullOrEmpty(viewModel.WinVersion))
