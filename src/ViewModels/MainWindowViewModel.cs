@@ -44,7 +44,7 @@ namespace CPU_Benchmark.ViewModels
         public SolidColorBrush TimeColor { get => _timeColor; set { _timeColor = value; OnPropertyChanged(nameof(TimeColor)); } }
         public Settings Settings { get => _settings; set { _settings = value; OnPropertyChanged(nameof(Settings)); } }
         public ResizeMode Resize { get => _resize; set { _resize = value; OnPropertyChanged(nameof(Resize)); } }
-        public readonly Dictionary<string, (SortDescription desc, SortDescription asc)> SortMap;
+        public readonly Dictionary<string, (SortDescription ascending, SortDescription descending)> SortMap;
         public string Version { get; }
         public string UserAccount { get => _userAccount; set { _userAccount = value; OnPropertyChanged(nameof(UserAccount)); } }
         public string AccountAction { get => _accountAction; set { _accountAction = value; OnPropertyChanged(nameof(AccountAction)); } }
@@ -196,10 +196,10 @@ namespace CPU_Benchmark.ViewModels
             SystemId = UserIds.GetCombinedSystemId();
             StressTestChoice = new ObservableCollection<string> { "L1 cache mix", "L2/L3 cache mix", "AVX2", "RAM bandwidth" };
             RamTestChoice = new ObservableCollection<string> { "25 % of free memory", "50 % of free memory", "75 % of free memory", "90 % of free memory" };
-            // The sort handlers apply the first item when the list is sorted Descending and the
-            // second otherwise, also on the first click; so each pair is (Ascending, Descending):
-            // the first click shows the highest first, and every click reverses.
-            SortMap = new Dictionary<string, (SortDescription desc, SortDescription asc)>
+            // The sort handlers apply the ascending item when the list is sorted Descending and the
+            // descending one otherwise, also on the first click: the first click shows the highest
+            // first, and every click reverses.
+            SortMap = new Dictionary<string, (SortDescription ascending, SortDescription descending)>
             {
                 ["Date"] = (new SortDescription("Date", ListSortDirection.Ascending), new SortDescription("Date", ListSortDirection.Descending)),
                 ["SingleScore"] = (new SortDescription("SingleScore", ListSortDirection.Ascending), new SortDescription("SingleScore", ListSortDirection.Descending)),
@@ -291,16 +291,16 @@ namespace CPU_Benchmark.ViewModels
                     sorts.Clear();
                     if (isDesc)
                     {
-                        sorts.Add(map.desc);
+                        sorts.Add(map.ascending);
                     }
                     else
                     {
-                        sorts.Add(map.asc);
+                        sorts.Add(map.descending);
                     }
                 }
                 else
                 {
-                    sorts.Add(map.asc);
+                    sorts.Add(map.descending);
                 }
                 ScoresView.Refresh();
             }
