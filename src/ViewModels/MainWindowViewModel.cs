@@ -274,8 +274,8 @@ namespace CPU_Benchmark.ViewModels
         }
         private async Task AutoLoginAsync()
         {
-            string acc = await OnlineCheck.Login(Settings.AccountInfo, this);
-            if (acc == "connection")
+            string loginResult = await OnlineCheck.Login(Settings.AccountInfo, this);
+            if (loginResult == "connection")
             {
                 MessageBox.Show("Auto Log in failed. There may be a connection issue with the login server or your internet connection.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
@@ -427,20 +427,20 @@ namespace CPU_Benchmark.ViewModels
             if (LoginInfo != null && UploadToken != null)
             {
                 selectedItem.UserInfo.Username = LoginInfo.Username;
-                string upScore = await OnlineCheck.ScoreUpload(HttpClient, selectedItem, UploadToken);
-                if (upScore == "ok")
+                string uploadResult = await OnlineCheck.ScoreUpload(HttpClient, selectedItem, UploadToken);
+                if (uploadResult == "ok")
                 {
                     MessageBox.Show("Your score was successfully uploaded.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                if (upScore == "ignored")
+                if (uploadResult == "ignored")
                 {
                     MessageBox.Show("Score ignored. An equal or better score from you already exists.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                if (upScore == "connection")
+                if (uploadResult == "connection")
                 {
                     MessageBox.Show($"Score upload failed.{Environment.NewLine}Check your internet connection or try again later.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                if (upScore == "expired")
+                if (uploadResult == "expired")
                 {
                     await TokenExpiredAsync(selectedItem);
                 }
@@ -455,16 +455,16 @@ namespace CPU_Benchmark.ViewModels
             string newLoginResult = await OnlineCheck.Login(LoginInfo, this);
             if (newLoginResult == "ok")
             {
-                string upScore = await OnlineCheck.ScoreUpload(HttpClient, selectedItem, UploadToken);
-                if (upScore == "ok")
+                string uploadResult = await OnlineCheck.ScoreUpload(HttpClient, selectedItem, UploadToken);
+                if (uploadResult == "ok")
                 {
                     MessageBox.Show("Your score was successfully uploaded.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                if (upScore == "ignored")
+                if (uploadResult == "ignored")
                 {
                     MessageBox.Show("Score ignored. An equal or better score from you already exists.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
-                if (upScore == "connection" || upScore == "expired")
+                if (uploadResult == "connection" || uploadResult == "expired")
                 {
                     MessageBox.Show($"Score upload failed.{Environment.NewLine}Check your internet connection or try again later.", "Peldetix CPU Benchmark", MessageBoxButton.OK, MessageBoxImage.Information);
                 }
@@ -540,10 +540,10 @@ namespace CPU_Benchmark.ViewModels
         }
         private void OnDelClickCommand()
         {
-            var del = ScoresSelected.ToArray();
-            foreach (var i in del)
+            var selectedScores = ScoresSelected.ToArray();
+            foreach (var score in selectedScores)
             {
-                Scores.Remove(i);
+                Scores.Remove(score);
             }
             CollectionManagement.SaveScore(Scores);
         }
