@@ -62,9 +62,7 @@ namespace CPU_Benchmark
             // version string.
             if (Version.Parse(Regex.Replace(version, @"[v|]", "")) < versionRemote)
             {
-                new UpdateWindowView()
-                {
-                }.ShowDialog();
+                new UpdateWindowView().ShowDialog();
             }
         }
         /// <summary>
@@ -102,10 +100,10 @@ namespace CPU_Benchmark
                 var response = await viewModel.HttpClient.PostAsJsonAsync(LoginUrl, info, cts.Token);
                 if (response.IsSuccessStatusCode)
                 {
-                    var tokpak = await response.Content.ReadFromJsonAsync<UserToken>();
-                    if (tokpak is not null)
+                    var userToken = await response.Content.ReadFromJsonAsync<UserToken>();
+                    if (userToken is not null)
                     {
-                        viewModel.UploadToken = tokpak;
+                        viewModel.UploadToken = userToken;
                         viewModel.LoginInfo = info;
                         viewModel.UserAccount = info.Username;
                         viewModel.ImageVisibility = Visibility.Visible;
@@ -132,9 +130,8 @@ namespace CPU_Benchmark
                     }
                     return "connection";
                 }
-                else
-                    Debug.WriteLine($"login failed: {response.StatusCode}");
-                    return response.StatusCode.ToString();
+                Debug.WriteLine($"login failed: {response.StatusCode}");
+                return response.StatusCode.ToString();
             }
             catch (OperationCanceledException)
             {
@@ -194,9 +191,8 @@ namespace CPU_Benchmark
                     }
                     return "ok";
                 }
-                else
-                    Debug.WriteLine($"Score upload failed: {response.StatusCode}");
-                    return "expired";
+                Debug.WriteLine($"Score upload failed: {response.StatusCode}");
+                return "expired";
             }
             catch (OperationCanceledException)
             {
