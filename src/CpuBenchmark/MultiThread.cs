@@ -35,7 +35,7 @@ namespace CPU_Benchmark.CpuBenchmark
         /// Length of the timed phase in milliseconds. It also scales the projected score and drives
         /// the stress countdown.
         /// </summary>
-        private readonly int _stressMulti;
+        private readonly int _testTime;
         private const int UiUpdateInterval = 100;
         /// <summary>
         /// Has one participant per logical core, so SignalAndWait releases only after every
@@ -52,11 +52,11 @@ namespace CPU_Benchmark.CpuBenchmark
             _memoryBytesPerThread = new long[_viewModel.LogicCore];
             if (_viewModel.BenchSelected)
             {
-                _stressMulti = _viewModel.MultiMax;
+                _testTime = _viewModel.MultiMax;
             }
             else
             {
-                _stressMulti = _viewModel.StressMultiMax;
+                _testTime = _viewModel.StressMultiMax;
             }
         }
         /// <summary>
@@ -197,7 +197,7 @@ namespace CPU_Benchmark.CpuBenchmark
             }
             long timer = Stopwatch.GetTimestamp();
 
-            while (!token.IsCancellationRequested && Stopwatch.GetElapsedTime(timer).TotalMilliseconds < _stressMulti)
+            while (!token.IsCancellationRequested && Stopwatch.GetElapsedTime(timer).TotalMilliseconds < _testTime)
             {
                 CpuStressTest.StressTestMixL1(cacheArray);
                 _live[threadID]++;
@@ -214,20 +214,18 @@ namespace CPU_Benchmark.CpuBenchmark
             // Tests 0 and 1 get a 1024-int or 2,097,152-int array; tests 2 and 3 use no array.
             int[] cacheArray = index == 0 || index == 1 ? SetIntArray(index)! : null!;
             IntPtr memoryPointer = IntPtr.Zero;
-            long SizeToAllocate = 0;
-            long allocatedBytes = 0;
+            long bufferSize = 0;
             long start = Stopwatch.GetTimestamp();
             // A failed allocation is caught below like a failing kernel, so the task still ends.
             try
             {
                 if (memPerCoreRamTest != 0)
                 {
-                    (memoryPointer, SizeToAllocate) = SetUnmanagedBuffer(memPerCoreRamTest);
+                    (memoryPointer, bufferSize) = SetUnmanagedBuffer(memPerCoreRamTest);
                     // Rounds the swept length down to a multiple of 64 bytes, so 1000 becomes 960.
                     // The full requested size is still allocated, so the sweep stays inside the
                     // buffer.
-                    SizeToAllocate = SizeToAllocate / 64 * 64;
-                    allocatedBytes = SizeToAllocate;
+                    bufferSize = bufferSize / 64 * 64;
                 }
 
                 // There is no barrier in stress mode. Each task starts its own clock, and thread 0
@@ -237,7 +235,7 @@ namespace CPU_Benchmark.CpuBenchmark
                     Application.Current.Dispatcher.BeginInvoke(StartUiTimer);
                 }
 
-                while (!token.IsCancellationRequested && Stopwatch.GetElapsedTime(start).TotalMilliseconds < _stressMulti)
+                while (!token.IsCancellationRequested && Stopwatch.GetElapsedTime(start).TotalMilliseconds < _testTime)
                 {
                     switch (index)
                     {
@@ -251,10 +249,10 @@ namespace CPU_Benchmark.CpuBenchmark
                             CpuStressTest.StressTestAVX2();
                             break;
                         case 3:
-                            CpuStressTest.MemoryBandwidthStressUnsafeUnmanaged(memoryPointer, SizeToAllocate, token);
+                            CpuStressTest.MemoryBandwidthStressUnsafeUnmanaged(memoryPointer, bufferSize, token);
                             // Each full sweep adds the swept length. The continue skips the _live
                             // count because this test is measured in bytes.
-                            _memoryBytesPerThread[threadID] += allocatedBytes;
+                            _memoryBytesPerThread[threadID] += bufferSize;
                             continue;
                     }
                     _live[threadID]++;
@@ -297,14 +295,14 @@ namespace CPU_Benchmark.CpuBenchmark
             {
                 // Projects the final score from the rate so far. For example, a sum of 1,200 after
                 // 10 s of a 60,000 ms run shows 1200 * 6 = 7200.
-                _viewModel.MultiResult = (_live.Sum() * (_stressMulti / elapsed.TotalMilliseconds)).ToString("F0");
+                _viewModel.MultiResult = (_live.Sum() * (_testTime / elapsed.TotalMilliseconds)).ToString("F0");
                 _viewModel.BarMultiValue = (int)elapsed.TotalMilliseconds;
             }
             else
             {
                 // Shows the remaining time as days, hours, minutes and seconds, so 90 s left shows
                 // 00d:00h:01m:30s. Once the time runs out the text stops changing.
-                var timeToShow = TimeSpan.FromMilliseconds(_stressMulti) - elapsed;
+                var timeToShow = TimeSpan.FromMilliseconds(_testTime) - elapsed;
                 if (timeToShow.TotalSeconds >= 0)
                 {
                     _viewModel.TimeDisplay = string.Format("{0:D2}d:{1:D2}h:{2:D2}m:{3:D2}s", timeToShow.Days, timeToShow.Hours, timeToShow.Minutes, timeToShow.Seconds);
@@ -363,8 +361,7 @@ namespace CPU_Benchmark.CpuBenchmark
         /// </summary>
         public static unsafe (IntPtr, long) SetUnmanagedBuffer(long freeMemPerCore)
         {
-            long totalAllocSize = freeMemPerCore;
-            return ((IntPtr)NativeMemory.Alloc((nuint)totalAllocSize), totalAllocSize);
+            return ((IntPtr)NativeMemory.Alloc((nuint)freeMemPerCore), freeMemPerCore);
         }
     }
 }
