@@ -107,9 +107,8 @@ namespace CPU_Benchmark.CpuBenchmark
             long* p = (long*)ptr;
             for (long i = 0; i < elementsCount; i++)
             {
-                IntPtr element = (IntPtr)p + (IntPtr)(i * sizeof(long));
-                *(long*)(element) += 1;
-                dummy += *(long*)((IntPtr)p + (IntPtr)(i * sizeof(long)));
+                p[i] += 1;
+                dummy += p[i];
                 // Cancellation is checked only when i is a multiple of 4096, which is once every
                 // 32 KiB swept.
                 if ((i & 4095) == 0 && token.IsCancellationRequested)
