@@ -32,11 +32,11 @@ public partial class App : Application
     {
         base.OnStartup(e);
 
-        // Held in a static field for the app's lifetime. result is false when the mutex already
-        // existed.
-        _mutex = new Mutex(true, "CPU Benchmark", out var result);
+        // Held in a static field for the app's lifetime. createdNew is false when the mutex
+        // already existed.
+        _mutex = new Mutex(true, "CPU Benchmark", out var createdNew);
 
-        if (!result)
+        if (!createdNew)
         {
             MessageBox.Show("CPU Benchmark is already running!");
             Shutdown();
@@ -45,9 +45,9 @@ public partial class App : Application
 
         var tc = new TimeCaps();
 
-        var Size = (uint)Marshal.SizeOf<TimeCaps>();
+        var size = (uint)Marshal.SizeOf<TimeCaps>();
 
-        TimerNativeMethods.timeGetDevCaps(ref tc, Size);
+        TimerNativeMethods.timeGetDevCaps(ref tc, size);
 
         // Example: min 1, max 1000000 passes, but min 2 skips the request.
         if (1u >= tc.wPeriodMin && 1u <= tc.wPeriodMax)
