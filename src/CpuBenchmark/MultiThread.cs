@@ -13,7 +13,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Media;
-using Cursors = System.Windows.Input.Cursors;
 using Application = System.Windows.Application;
 
 namespace CPU_Benchmark.CpuBenchmark
@@ -305,7 +304,7 @@ namespace CPU_Benchmark.CpuBenchmark
                 var timeToShow = TimeSpan.FromMilliseconds(_testTime) - elapsed;
                 if (timeToShow.TotalSeconds >= 0)
                 {
-                    _viewModel.TimeDisplay = string.Format("{0:D2}d:{1:D2}h:{2:D2}m:{3:D2}s", timeToShow.Days, timeToShow.Hours, timeToShow.Minutes, timeToShow.Seconds);
+                    _viewModel.TimeDisplay = string.Format(MainWindowViewModel.TimeDisplayFormat, timeToShow.Days, timeToShow.Hours, timeToShow.Minutes, timeToShow.Seconds);
                 }
                 if (_viewModel.SelectedTestIndex == 3)
                 {

@@ -11,7 +11,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Cursors = System.Windows.Input.Cursors;
 using Application = System.Windows.Application;
 
 namespace CPU_Benchmark.CpuBenchmark

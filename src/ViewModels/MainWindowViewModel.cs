@@ -27,7 +27,7 @@ namespace CPU_Benchmark.ViewModels
         public AccountInfo LoginInfo { get; set; }
         public UserToken UploadToken { get; set; }
         public SystemIds UserIds { get; set; }
-        public readonly static string _formatString = "{0:D2}d:{1:D2}h:{2:D2}m:{3:D2}s";
+        public readonly static string TimeDisplayFormat = "{0:D2}d:{1:D2}h:{2:D2}m:{3:D2}s";
         private readonly static SolidColorBrush DefaultBarColor = new((Color)ColorConverter.ConvertFromString("#FF06B025"));
         
         private readonly bool Avx2Supported = Native.IsAvx2Runnable();
@@ -74,7 +74,7 @@ namespace CPU_Benchmark.ViewModels
                 {
                     _time = TimeSpan.FromMinutes(int.Parse(value));
                 }
-                TimeDisplay = string.Format(_formatString, _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
+                TimeDisplay = string.Format(TimeDisplayFormat, _time.Days, _time.Hours, _time.Minutes, _time.Seconds);
                 if (TimeColor != Brushes.LightGray)
                 {
                     TimeColor = Brushes.LightGray;
