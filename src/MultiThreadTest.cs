@@ -34,7 +34,7 @@ namespace CPU_Benchmark
         [MethodImpl(MethodImplOptions.NoInlining | MethodImplOptions.NoOptimization)]
         public void calculMulti()
         {
-            double Thrd = 0;
+            double sum = 0;
             double pi = 0;
             int n = 0;
             int timerun = App.appstats.stressMultiRemote;
@@ -47,12 +47,12 @@ namespace CPU_Benchmark
 
             while (sw.ElapsedMilliseconds < 1500)
             {
-                Thrd = 0;
+                sum = 0;
                 for (; n < 1000000; n++)
                 {
-                    Thrd += Math.Pow(-1, n) / (2 * n + 1);
+                    sum += Math.Pow(-1, n) / (2 * n + 1);
                 }
-                pi = Thrd * 4;
+                pi = sum * 4;
                 n = 0;
 
                 if (App.appstats.multiStop) break;
@@ -76,12 +76,12 @@ namespace CPU_Benchmark
                     }
                 }
 
-                Thrd = 0;
+                sum = 0;
                 for (; n < 1000000; n++)
                 {
-                    Thrd += Math.Pow(-1, n) / (2 * n + 1);
+                    sum += Math.Pow(-1, n) / (2 * n + 1);
                 }
-                pi = Thrd * 4;
+                pi = sum * 4;
                 n = 0;
                 if (App.appstats.multiStop) break;
             }

@@ -17,7 +17,7 @@ namespace CPU_Benchmark
             var stopw = new Stopwatch();
             int loopNum = 0;
             int timerun = 30000;
-            double Thrd = 0;
+            double sum = 0;
             double pi = 0;
             int n = 0;
             App.appstats.Threadfinished = false;
@@ -26,12 +26,12 @@ namespace CPU_Benchmark
 
             while (stopw.ElapsedMilliseconds < 1500)
             {
-                Thrd = 0;
+                sum = 0;
                 for (; n < 1000000; n++)
                 {
-                    Thrd += Math.Pow(-1, n) / (2 * n + 1);
+                    sum += Math.Pow(-1, n) / (2 * n + 1);
                 }
-                pi = Thrd * 4;
+                pi = sum * 4;
                 n = 0;
 
                 if (App.appstats.SingleStop) break;
@@ -44,12 +44,12 @@ namespace CPU_Benchmark
                 if (loopNum > 0) App.appstats.singleResult = ((loopNum * timerun) / stopw.ElapsedMilliseconds).ToString();
 
                 App.appstats.barSingleValue = (int)stopw.ElapsedMilliseconds;
-                Thrd = 0;
+                sum = 0;
                 for (; n < 1000000; n++)
                 {
-                    Thrd += Math.Pow(-1, n) / (2 * n + 1);
+                    sum += Math.Pow(-1, n) / (2 * n + 1);
                 }
-                pi = Thrd * 4;
+                pi = sum * 4;
                 n = 0;
 
                 if (App.appstats.SingleStop) break;
