@@ -8,15 +8,15 @@ namespace CPU_Benchmark
 {
     class Tools
     {
-        public bool StrContainsAny(string text, bool ignoreCase, params string[] Str)
+        public bool StrContainsAny(string text, bool ignoreCase, params string[] items)
         {
             // Blank text, a null or empty list, or a list of only blank items all yield false,
             // because blank items are skipped rather than matched.
             if (string.IsNullOrWhiteSpace(text)) return false;
-            if (Str != null && Str.Length > 0)
+            if (items != null && items.Length > 0)
             {
                 StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-                foreach (string item in Str)
+                foreach (string item in items)
                 {
                     if (string.IsNullOrWhiteSpace(item)) continue;
                     if (text.IndexOf(item, comparison) != -1) return true;
